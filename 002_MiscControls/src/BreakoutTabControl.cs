@@ -141,7 +141,9 @@ namespace MiscControls
             TabPages.Remove(tabPage);
             tempTabControl.TabPages.Add(tabPage);
 
-            // The current tabheaderArea
+            // The current tabheaderArea. Mono lays out the tab header only once the handle
+            // exists, and reading Handle creates it.
+            IntPtr handle = tempTabControl.Handle;
             int tabHeaderArea = tempTabControl.DisplayRectangle.Y;
             
             // Transform the tabcontrol into the form like in the original tab

@@ -127,7 +127,7 @@ namespace MiscControls
                     // again because removal took it away.
                     addTo.Controls.Add(this);
                     this.BringToFront();
-                    this.Focus();
+                    this.Select();
                     originalParent.ResumeLayout();
                     addTo.ResumeLayout();
                 }
@@ -138,7 +138,7 @@ namespace MiscControls
 
                 if (Minimise())
                 {
-                    this.Focus();
+                    this.Select();
                 }
             }
         }
@@ -206,7 +206,7 @@ namespace MiscControls
                     // Focus next control unless it will focus back after too
                     internalCall++;
                     // Refocused with the counter raised, so Enter does not expand the box again.
-                    this.Focus();
+                    this.Select();
                     internalCall--;
                 }
             }

@@ -86,9 +86,13 @@ namespace MiscControls
 
             this.SuspendLayout();
             // Swaps the two pages in place. Selecting targetIndex afterwards keeps the dragged
-            // page selected under the mouse.
-            this.TabPages[targetIndex] = this.SelectedTab;
-            this.TabPages[selectedIndex] = targetPage;
+            // page selected under the mouse. Each page is removed and inserted, since Mono drops
+            // a page when one already in the collection is assigned to another index.
+            TabPage selectedPage = this.SelectedTab;
+            this.TabPages.Remove(selectedPage);
+            this.TabPages.Insert(targetIndex, selectedPage);
+            this.TabPages.Remove(targetPage);
+            this.TabPages.Insert(selectedIndex, targetPage);
             this.SelectedIndex = targetIndex;
 
             this.ResumeLayout();

@@ -65,11 +65,12 @@ namespace DraleTix.ShellExecute
             try
             {
                 // Kill can still throw if the process exits after this check; the catch keeps that
-                // inside the timer callback.
+                // inside the timer callback. killed is set first: once killed, the process's output
+                // ends and Command may read the flag before Kill returns.
                 if (!processControl.process.HasExited)
                 {
-                    processControl.process.Kill();
                     processControl.killed = true;
+                    processControl.process.Kill();
                 }
             }
             catch
