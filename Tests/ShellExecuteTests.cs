@@ -1,0 +1,23 @@
+using System;
+using DraleTix.ShellExecute;
+using Xunit;
+
+public class ShellExecuteTests
+{
+    [Fact]
+    public void CommandReturnsStandardOutputAndThrowsStandardError()
+    {
+        Assert.Equal("hello\n", ShellExecute.Command("/bin/echo", "hello", TimeSpan.FromSeconds(10)));
+        Exception error = Assert.Throws<Exception>(() => ShellExecute.Command("/bin/sh", "-c \"echo out; echo broken >&2\"", TimeSpan.FromSeconds(10)));
+        Assert.Equal("broken\n", error.Message);
+    }
+
+    [Fact]
+    public void CommandStillRunningAtTheTimeoutIsKilled()
+    {
+        DateTime start = DateTime.Now;
+        Exception error = Assert.Throws<Exception>(() => ShellExecute.Command("/bin/sleep", "20", TimeSpan.FromMilliseconds(500)));
+        Assert.Equal("Process timed out", error.Message);
+        Assert.True(DateTime.Now - start < TimeSpan.FromSeconds(10));
+    }
+}
