@@ -28,8 +28,8 @@ namespace FormSaver
 
     void Transfer(List<ValueToSet> valuesToSet, ColumnHeader target, ColumnHeaderSettings originalSettings, IFormatter formatter)
     {
-      if (this.includeContent)
-        propertySaver.TransferProperties(
+      // Column widths and order are layout, kept whether or not content is saved.
+      propertySaver.TransferProperties(
           valuesToSet,
           target,
           originalSettings==null?null:originalSettings.propertySaver,

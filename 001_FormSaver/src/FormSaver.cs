@@ -70,6 +70,8 @@ namespace FormSaver
       }
       if (userFormSettings != null)
       {
+        // Saved bounds stand as they are: Mono centres a CenterScreen form after its Load.
+        form.StartPosition = FormStartPosition.Manual;
         userFormSettings.FormSettings.Apply(form, userFormSettings.BasedOnOriginal);
       }
     }
