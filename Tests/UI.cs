@@ -66,7 +66,7 @@ static class UI
         timer.Tick += delegate
         {
             foreach (Form form in Application.OpenForms)
-                if (form.Text == title && form.Visible)
+                if (form.Text == title && form.Modal && form.Visible)
                 {
                     timer.Dispose();
                     act(form);

@@ -141,6 +141,10 @@ namespace ObjectEditors
 				if (p.IsDefined(typeof(ObjectEditorVisibilityAttribute), true))
 				{
 					ObjectEditorVisibilityAttribute ideav = (ObjectEditorVisibilityAttribute)cd.memberInfo.GetCustomAttributes(typeof(ObjectEditorVisibilityAttribute), true)[0];
+					if (ideav.ObjectEditorVisibility == ObjectEditorVisibility.NotShown)
+					{
+						continue;
+					}
 					if (ideav.ObjectEditorVisibility == ObjectEditorVisibility.ReadOnly)
 					{
 						cd.readOnly = true;
@@ -796,7 +800,7 @@ namespace ObjectEditors
 				{
 					object res = GetValue(memberInfo, target);
 
-					if (!ret.Equals(res))
+					if (ret == null ? res != null : !ret.Equals(res))
 					{
 						ret = null;
 						break;
