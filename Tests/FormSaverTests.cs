@@ -58,16 +58,22 @@ public class FormSaverTests
         return name;
     }
 
-    [Fact]
-    public void LayoutIsSavedOnCloseAndPutBackAtLoad()
+    /// <summary>A first run of a form without a settings file: its values are edited, then it closes.</summary>
+    static string EditedAndClosed(string name, bool saveContent)
     {
-        string name = Fresh("LayoutForm");
-        using (SavedForm form = new SavedForm(name, false))
+        using (SavedForm form = new SavedForm(Fresh(name), saveContent))
         {
             Assert.NotEqual(new Point(40, 50), form.Location);
             form.Edit();
             form.Close();
         }
+        return name;
+    }
+
+    [Fact]
+    public void LayoutIsSavedOnCloseAndPutBackAtLoad()
+    {
+        string name = EditedAndClosed("LayoutForm", false);
         using (SavedForm form = new SavedForm(name, false))
         {
             Assert.Equal(new Rectangle(40, 50, 620, 480), form.Bounds);
@@ -81,12 +87,7 @@ public class FormSaverTests
     [Fact]
     public void ContentIsSavedWithSaveContentAndResetGoesBackToLoad()
     {
-        string name = Fresh("ContentForm");
-        using (SavedForm form = new SavedForm(name, true))
-        {
-            form.Edit();
-            form.Close();
-        }
+        string name = EditedAndClosed("ContentForm", true);
         using (SavedForm form = new SavedForm(name, true))
         {
             Assert.Equal("typed True 2", form.Content());
@@ -104,12 +105,7 @@ public class FormSaverTests
     [Fact]
     public void SavedValueIsLeftOutWhereTheDesignerValueChanged()
     {
-        string name = Fresh("DesignForm");
-        using (SavedForm form = new SavedForm(name, true))
-        {
-            form.Edit();
-            form.Close();
-        }
+        string name = EditedAndClosed("DesignForm", true);
         using (SavedForm form = new SavedForm(name, true, "redesigned"))
             Assert.Equal("redesigned True 2", form.Content());
     }
