@@ -66,6 +66,8 @@ public class MiscControlsTests
     {
         BreakoutTabControl tabs = new BreakoutTabControl { Dock = DockStyle.Fill };
         TabPage beta = new TabPage("Beta");
+        Button button = new Button();
+        beta.Controls.Add(button);
         tabs.TabPages.AddRange(new[] { new TabPage("Alpha"), beta, new TabPage("Gamma") });
         List<string> changes = new List<string>();
         tabs.TabStatusChanged += (s, e) => changes.Add(e.TabPageChanged.Text + " " + e.NewPageState);
@@ -79,6 +81,7 @@ public class MiscControlsTests
             Assert.Equal(new[] { "Alpha", "Gamma" }, Texts(tabs));
             // The window shows the page alone: its top at the window's, the header above it.
             Assert.InRange(beta.Parent.Top + beta.Top, -3, 0);
+            Assert.True(window.RectangleToScreen(window.ClientRectangle).Contains(button.PointToScreen(new Point(1, 1))));
 
             window.Close();
             UI.Pump();

@@ -137,13 +137,15 @@ namespace MiscControls
             tempTabControl.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
             form.Controls.Add(tempTabControl);
             
+            // Mono lays out the tab header, and takes in a page that already has its window, only
+            // once the handle exists, and reading Handle creates it.
+            IntPtr handle = tempTabControl.Handle;
+
             // Move the tabpage and add it into the form
             TabPages.Remove(tabPage);
             tempTabControl.TabPages.Add(tabPage);
 
-            // The current tabheaderArea. Mono lays out the tab header only once the handle
-            // exists, and reading Handle creates it.
-            IntPtr handle = tempTabControl.Handle;
+            // The current tabheaderArea
             int tabHeaderArea = tempTabControl.DisplayRectangle.Y;
             
             // Transform the tabcontrol into the form like in the original tab
