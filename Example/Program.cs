@@ -66,12 +66,12 @@ namespace Example
       tabs.TabPages.Add(shellPage);
       Controls.Add(tabs);
 
-      FormSaver.FormSaver formSaver = new FormSaver.FormSaver(components);
-      formSaver.SaveContent = true;
-      formSaver.Form = this;
       FormScaler formScaler = new FormScaler();
       components.Add(formScaler);
       formScaler.ParentControl = this;
+      FormSaver.FormSaver formSaver = new FormSaver.FormSaver(components);
+      formSaver.SaveContent = true;
+      formSaver.Form = this;
     }
 
     void run_Click(object sender, EventArgs e)
