@@ -78,8 +78,8 @@ public class FormSaverTests
         {
             Assert.Equal(new Rectangle(40, 50, 620, 480), form.Bounds);
             Assert.Equal(150, form.Split.SplitterDistance);
-            Assert.Equal(90, form.List.Columns[0].Width);
-            Assert.Equal(0, form.List.Columns[1].DisplayIndex);
+            Assert.Equal(60, form.List.Columns[0].Width);
+            Assert.Equal(1, form.List.Columns[1].DisplayIndex);
             Assert.Equal("designed False -1", form.Content());
         }
     }
@@ -91,6 +91,8 @@ public class FormSaverTests
         using (SavedForm form = new SavedForm(name, true))
         {
             Assert.Equal("typed True 2", form.Content());
+            Assert.Equal(90, form.List.Columns[0].Width);
+            Assert.Equal(0, form.List.Columns[1].DisplayIndex);
             form.Saver.Reset();
             Assert.Equal("designed False -1", form.Content());
             form.Saver.ApplyUserSettings();

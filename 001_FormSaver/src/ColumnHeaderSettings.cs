@@ -28,8 +28,8 @@ namespace FormSaver
 
     void Transfer(List<ValueToSet> valuesToSet, ColumnHeader target, ColumnHeaderSettings originalSettings, IFormatter formatter)
     {
-      // Column widths and order are layout, kept whether or not content is saved.
-      propertySaver.TransferProperties(
+      if (this.includeContent)
+        propertySaver.TransferProperties(
           valuesToSet,
           target,
           originalSettings==null?null:originalSettings.propertySaver,
