@@ -131,7 +131,10 @@ public class FormSaverTests
         bool reported = false;
         UI.WhenShown("Could not load settings", box => { reported = true; box.Close(); });
         using (SavedForm form = new SavedForm(name, true))
+        {
+            form.Saver.ApplyUserSettings();
             Assert.Equal("designed False -1", form.Content());
+        }
         Assert.True(reported);
 
         new Versioned().Save(name + ".formSaver");

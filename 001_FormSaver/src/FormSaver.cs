@@ -78,7 +78,8 @@ namespace FormSaver
     
     public void ApplyUserSettings()
     {
-      userFormSettings.FormSettings.Apply(form, null);
+      if (userFormSettings != null)
+        userFormSettings.FormSettings.Apply(form, null);
     }
 
     public void SaveSettings()
