@@ -195,9 +195,13 @@ public class MiscControlsTests
     public void FormScalerScalesBoundsAndFontsFromTheSizesAtLoad()
     {
         Button button = new Button { Bounds = new Rectangle(10, 40, 80, 30) };
+        button.Font = new Font(button.Font, FontStyle.Bold);
+        Panel panel = new Panel { Bounds = new Rectangle(100, 40, 80, 60) };
+        Button nested = new Button { Bounds = new Rectangle(10, 10, 20, 20) };
+        panel.Controls.Add(nested);
         MenuStrip menu = new MenuStrip();
         Form form = new Form { ClientSize = new Size(200, 120) };
-        form.Controls.AddRange(new Control[] { button, menu });
+        form.Controls.AddRange(new Control[] { button, panel, menu });
         form.MainMenuStrip = menu;
         new FormScaler().ParentControl = form;
         using (form)
@@ -209,13 +213,15 @@ public class MiscControlsTests
             form.ClientSize = new Size(400, top + 2 * (120 - top));
             UI.Pump();
             Assert.Equal(new Rectangle(20, top + 2 * (40 - top), 160, 60), button.Bounds);
+            Assert.Equal(new Rectangle(20, 20, 40, 40), nested.Bounds);
             Assert.Equal(2 * font, button.Font.Size, 2);
+            Assert.Equal(FontStyle.Bold, button.Font.Style);
             Assert.Equal(top, menu.Height);
             Assert.Equal(0, menu.Top);
         }
 
         // A zero size, as when minimised, is skipped.
-        Panel panel = new Panel { Size = new Size(100, 100) };
+        panel = new Panel { Size = new Size(100, 100) };
         panel.Controls.Add(button = new Button { Bounds = new Rectangle(10, 10, 50, 20) });
         form = new Form();
         form.Controls.Add(panel);

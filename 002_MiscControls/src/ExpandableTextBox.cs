@@ -158,6 +158,7 @@ namespace MiscControls
                     internalCall--;     // This will call an event which will try to focus us since the tab key removes focus
 
                     originalParent.Controls.Remove(placeHolder);
+                    placeHolder.Dispose();
                     originalParent.Controls.Add(this);
                     originalParent.Controls.SetChildIndex(this, originalChildIndex);
 

@@ -128,9 +128,11 @@ namespace MiscControls
 
                     foreach (OriginalSizeAndPosition originalSizeAndPosition in originalSizesAndPositions)
                     {
+                        // Nested controls sit below their container's top, not below the menu.
+                        int offset = originalSizeAndPosition.control.Parent == parentControl ? topOffset : 0;
                         originalSizeAndPosition.control.SetBounds(
                             (int)(scaleX * originalSizeAndPosition.originalX),
-                            (int)(topOffset + scaleY * (originalSizeAndPosition.originalY - topOffset)),
+                            (int)(offset + scaleY * (originalSizeAndPosition.originalY - offset)),
                             (int)(scaleX * originalSizeAndPosition.originalWidth),
                             (int)(scaleY * originalSizeAndPosition.originalHeight)
                             );
@@ -141,6 +143,7 @@ namespace MiscControls
                         originalSizeAndPosition.control.Font = new Font(
                             originalSizeAndPosition.control.Font.FontFamily,
                             Math.Min(scaleX, scaleY) * originalSizeAndPosition.originalFontSize,
+                            originalSizeAndPosition.control.Font.Style,
                             originalSizeAndPosition.control.Font.Unit);
                     }
 

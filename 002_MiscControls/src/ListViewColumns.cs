@@ -52,6 +52,7 @@ namespace MiscControls
                     i++;
                 }
             }
+            graphics.Dispose();
 
             // Set the sizes of the columns depending on the max size of content inside
             // Maybe we want to shrink or expand depending on the mode...
