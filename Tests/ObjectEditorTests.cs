@@ -51,6 +51,8 @@ public class ObjectEditorTests
         [ObjectEditorVisibility(ObjectEditorVisibility.NotShown)]
         public string Hidden { get; set; } = "hidden";
         public double Fraction = 2.5;
+        public IPAddress Gateway;
+        public int this[int index] { get { return index; } }
     }
 
     /// <summary>An editor over the targets on a shown form, with a text box above it to move focus to.</summary>
@@ -75,6 +77,13 @@ public class ObjectEditorTests
         (elsewhere ?? control.FindForm().Controls[1]).Focus();
     }
 
+    /// <summary>Puts text in a box as typing does, which marks it modified.</summary>
+    static void TypeInto(Control box, string text)
+    {
+        box.Text = text;
+        ((TextBox)box).Modified = true;
+    }
+
     [Fact]
     public void EachMemberGetsTheEditorForItsTypeAndEditsReachTheTarget()
     {
@@ -91,7 +100,7 @@ public class ObjectEditorTests
                 { "Fraction", typeof(NumericUpDown) }, { "Even", typeof(NumericUpDown) }, { "Flag", typeof(CheckBox) },
                 { "Sort", typeof(ComboBox) }, { "When", typeof(DateTimePicker) }, { "Length", typeof(DateTimePicker) },
                 { "Back Color", typeof(Button) }, { "Face", typeof(Button) }, { "Child", typeof(Button) }, { "Children", typeof(Button) },
-                { "Address", typeof(TextBox) }, { "Fixed", typeof(ExpandableTextBox) }, { "Locked", typeof(ExpandableTextBox) },
+                { "Address", typeof(TextBox) }, { "Gateway", typeof(TextBox) }, { "Fixed", typeof(ExpandableTextBox) }, { "Locked", typeof(ExpandableTextBox) },
             };
             Assert.Equal(expected.Keys.OrderBy(k => k), editor.Controls.Cast<Control>().Select(row => row.Controls[0].Text).OrderBy(k => k));
             foreach (KeyValuePair<string, Type> row in expected)
@@ -104,7 +113,7 @@ public class ObjectEditorTests
             Assert.Equal(1, sort.SelectedIndex);
             Assert.Equal(new DateTime(2000, 1, 1, 1, 30, 0), ((DateTimePicker)Row(editor, "Length")).Value);
 
-            Edit(Row(editor, "Name"), () => Row(editor, "Name").Text = "Bob");
+            Edit(Row(editor, "Name"), () => TypeInto(Row(editor, "Name"), "Bob"));
             Edit(Row(editor, "Whole"), () => ((NumericUpDown)Row(editor, "Whole")).Value = 8);
             Edit(Row(editor, "Fraction"), () => ((NumericUpDown)Row(editor, "Fraction")).Value = 0.25m);
             ((CheckBox)Row(editor, "Flag")).Checked = true;
@@ -124,15 +133,30 @@ public class ObjectEditorTests
     [Fact]
     public void SeveralTargetsShowWhatTheyShareAndTakeEachEdit()
     {
-        Sample first = new Sample { Name = null }, second = new Sample { Name = "Bob" };
+        Sample first = new Sample { Name = null, Child = null }, second = new Sample { Name = "Bob" };
         ObjectEditor editor = Show(first, second);
         using (editor.FindForm())
         {
             Assert.Equal("", Row(editor, "Name").Text);
             Assert.Equal("", Row(editor, "Address").Text);
+            Edit(Row(editor, "Name"), () => { });
+            Assert.Equal(new[] { null, "Bob" }, new[] { first.Name, second.Name });
             Assert.Equal(3, ((NumericUpDown)Row(editor, "Whole")).Value);
             Edit(Row(editor, "Whole"), () => ((NumericUpDown)Row(editor, "Whole")).Value = 6);
             Assert.Equal(new[] { 6, 6 }, new[] { first.Whole, second.Whole });
+
+            UI.WhenShown("Child", dialog => ((Button)dialog.CancelButton).PerformClick());
+            ((Button)Row(editor, "Child")).PerformClick();
+            using (ObjectEditorForm form = new ObjectEditorForm(new List<object> { first, second }, "Both"))
+            {
+                form.Show();
+                ObjectEditor both = form.Controls.OfType<ObjectEditor>().Single();
+                Edit(Row(both, "Name"), () => TypeInto(Row(both, "Name"), "Cy"), (Control)form.CancelButton);
+                Assert.Equal(new[] { "Cy", "Cy" }, new[] { first.Name, second.Name });
+                ((Button)form.CancelButton).PerformClick();
+            }
+            Assert.Equal(new[] { null, "Bob" }, new[] { first.Name, second.Name });
+            editor.Targets = new object[0];
         }
     }
 
@@ -148,6 +172,7 @@ public class ObjectEditorTests
             editor.ReadOnly = true;
             Assert.True(((TextBoxBase)Row(editor, "Name")).ReadOnly);
             Assert.False(Row(editor, "Whole").Enabled);
+            Assert.False(Row(editor, "Fraction").Enabled);
             Assert.False(Row(editor, "Flag").Enabled);
             Assert.Equal("View", Row(editor, "Child").Text);
             editor.ShowReadOnlyMembers = false;
@@ -186,16 +211,27 @@ public class ObjectEditorTests
     }
 
     [Fact]
-    public void NullMemberIsParsedFromItsText()
+    public void ValueThatCannotBeShownChangesOnlyByValidInput()
     {
-        Sample sample = new Sample();
+        Sample sample = new Sample { When = DateTime.MinValue };
         ObjectEditor editor = Show(sample);
         using (editor.FindForm())
         {
             Edit(Row(editor, "Address"), () => { });
             Assert.Null(sample.Address);
+            bool shown = false;
+            UI.WhenShown("", box => { shown = true; box.Close(); });
+            Edit(Row(editor, "Address"), () => Row(editor, "Address").Text = "no address");
+            Assert.True(shown);
+            Assert.Null(sample.Address);
             Edit(Row(editor, "Address"), () => Row(editor, "Address").Text = "127.0.0.1");
-            Assert.Equal(IPAddress.Loopback, sample.Address);
+            Edit(Row(editor, "Gateway"), () => Row(editor, "Gateway").Text = "127.0.0.1");
+            Assert.Equal(new[] { IPAddress.Loopback, IPAddress.Loopback }, new[] { sample.Address, sample.Gateway });
+
+            Edit(Row(editor, "When"), () => { });
+            Assert.Equal(DateTime.MinValue, sample.When);
+            Edit(Row(editor, "When"), () => ((DateTimePicker)Row(editor, "When")).Value = new DateTime(2021, 5, 6));
+            Assert.Equal(new DateTime(2021, 5, 6), sample.When);
         }
     }
 
@@ -223,7 +259,7 @@ public class ObjectEditorTests
             {
                 ObjectEditor inner = dialog.Controls.OfType<ObjectEditor>().Single();
                 ((ToolStripMenuItem)dialog.MainMenuStrip.Items[0]).DropDownItems[0].PerformClick();
-                Edit(Row(inner, "Text"), () => Row(inner, "Text").Text = "changed", (Control)dialog.CancelButton);
+                Edit(Row(inner, "Text"), () => TypeInto(Row(inner, "Text"), "changed"), (Control)dialog.CancelButton);
                 edited = sample.Child.Text;
                 ((Button)dialog.CancelButton).PerformClick();
             });

@@ -20,7 +20,7 @@ namespace ObjectEditors
 
 		private List<ControlAndData> populatedControlsAndData = new List<ControlAndData>();
 
-		private Dictionary<MemberInfo, object> originals = new Dictionary<MemberInfo, object>();
+		private List<Tuple<object, MemberInfo, object>> originals = new List<Tuple<object, MemberInfo, object>>();
 
 		private IEnumerable targets;
 
@@ -116,7 +116,7 @@ namespace ObjectEditors
 
 			foreach (PropertyInfo p in targetType.GetProperties())
 			{
-				if (!p.CanRead || p.GetGetMethod().IsStatic)
+				if (!p.CanRead || p.GetGetMethod().IsStatic || p.GetIndexParameters().Length != 0)
 				{
 					continue;
 				}
@@ -170,6 +170,7 @@ namespace ObjectEditors
 				cd.type = _f.FieldType;
 				cd.memberInfo = _f;
 				cd.name = CollectionEditor.NiceString(_f.Name);
+				cd.readOnly = readOnly;
 				cd.data = GetValueArray(_f, targets);
 				newControlsAndData.Add(cd);
 			}
@@ -228,14 +229,13 @@ namespace ObjectEditors
 		}
 
 		/// <summary>
-		/// The first target's type decides which members are listed; a null first element yields
-		/// null and Populate leaves the display as it is.
+		/// The first target's type decides which members are listed; no targets or a null first
+		/// element yields null and Populate leaves the display as it is.
 		/// </summary>
 		private Type TargetType()
 		{
 			IEnumerator e = targets.GetEnumerator();
-			e.MoveNext();
-			if (e.Current == null)
+			if (!e.MoveNext() || e.Current == null)
 			{
 				return null;
 			}
@@ -301,15 +301,16 @@ namespace ObjectEditors
 					try
 					{
 						picker.Value = dateTime;
+						picker.Leave += new EventHandler(picker_Leave);
 					}
 					catch
 					{
 						// Setting a value outside the picker's range throws; the earliest allowed
-						// date is shown instead.
+						// date is shown instead, and written back only once the user picks a date.
 						picker.Value = picker.MinDate;
+						picker.ValueChanged += new EventHandler(picker_Leave);
 					}
 					picker.Width = 140;
-					picker.Leave += new EventHandler(picker_Leave);
 					if (controlAndData.readOnly)
 					{
 						picker.Enabled = false;
@@ -530,7 +531,9 @@ namespace ObjectEditors
 					}
 					else
 					{
-						int width = expandableTextBox.CreateGraphics().MeasureString(s, expandableTextBox.Font).ToSize().Width;
+						Graphics graphics = expandableTextBox.CreateGraphics();
+						int width = graphics.MeasureString(s, expandableTextBox.Font).ToSize().Width;
+						graphics.Dispose();
 						// Single-line text is sized to its measured width clamped to 100..160,
 						// e.g. a measured 40 gives 100 and 300 gives 160.
 						expandableTextBox.Width = Math.Min(Math.Max(width, 100), 160);
@@ -925,7 +928,8 @@ namespace ObjectEditors
 
 		private void textBox_Leave(object sender, EventArgs e)
 		{
-			if (internalCall == 0)
+			// Only typed text is written: text shown for differing values is not theirs.
+			if (internalCall == 0 && ((TextBox)sender).Modified)
 			{
 				SetValue((MemberInfo)((Control)sender).Tag, ((TextBox)sender).Text, false);
 			}
@@ -933,7 +937,7 @@ namespace ObjectEditors
 
 		private void expandableTextBox_Leave(object sender, EventArgs e)
 		{
-			if (internalCall == 0)
+			if (internalCall == 0 && ((ExpandableTextBox)sender).Modified)
 			{
 				SetValue((MemberInfo)((Control)sender).Tag, ((ExpandableTextBox)sender).Text, false);
 			}
@@ -949,17 +953,28 @@ namespace ObjectEditors
 			{
 				if (!String.IsNullOrEmpty(((TextBox)sender).Text))
 				{
-					PropertyInfo propInfo = (PropertyInfo)((Control)sender).Tag;
+					MemberInfo memberInfo = (MemberInfo)((Control)sender).Tag;
 					object newValue = ((TextBox)sender).Text;
 					Type[] types = null;
 					types = new Type[] { typeof(String) };
-					MethodInfo parseMethod = propInfo.PropertyType.GetMethod("Parse", types);
+					MethodInfo parseMethod = GetType(memberInfo).GetMethod("Parse", types);
 					if (parseMethod != null)
 					{
 						object[] parameters = new object[] { newValue };
-						newValue = parseMethod.Invoke(null, parameters);
+						try
+						{
+							newValue = parseMethod.Invoke(null, parameters);
+						}
+						catch (TargetInvocationException ex)
+						{
+							// Text that does not parse is reported, as a setter's error is, and
+							// the member keeps its value.
+							MessageBox.Show(ex.InnerException.Message);
+							BuildDisplay();
+							return;
+						}
 					}
-					SetValue(propInfo, newValue, false);
+					SetValue(memberInfo, newValue, false);
 
 				}
 			}
@@ -983,11 +998,11 @@ namespace ObjectEditors
 				return;
 			}
 
-			// Only the first change of a member is recorded, so Cancel restores the value from
-			// before any editing, not the one before the latest edit.
-			if (!originals.ContainsKey(memberInfo))
+			// Only the first change of a member of each target is recorded, so Cancel restores the
+			// value from before any editing, not the one before the latest edit.
+			if (!originals.Exists(original => original.Item1 == target && original.Item2 == memberInfo))
 			{
-				originals.Add(memberInfo, current);
+				originals.Add(Tuple.Create(target, memberInfo, current));
 			}
 
 			PropertyInfo pI = memberInfo as PropertyInfo;
@@ -1049,11 +1064,11 @@ namespace ObjectEditors
 
 		internal void Cancel()
 		{
-			// Each restore goes through SetValue for all targets, so unchanged targets are skipped
-			// and the display follows.
-			foreach (KeyValuePair<MemberInfo, object> orig in originals)
+			// Each restore goes through SetValue for its own target, so unchanged targets are
+			// skipped and the display follows.
+			foreach (Tuple<object, MemberInfo, object> orig in originals)
 			{
-				SetValue(orig.Key, orig.Value, false);
+				SetValue(orig.Item1, orig.Item2, orig.Item3, false);
 				Populate();
 			}
 		}
@@ -1115,7 +1130,8 @@ namespace ObjectEditors
 
 		internal int AddActionMenuItems(ToolStripItemCollection toolStripItemCollection)
 		{
-			return CollectionEditor.AddMenuItems(toolStripItemCollection, TargetType(), new EventHandler(toolStripItem_Click));
+			Type targetType = TargetType();
+			return targetType == null ? 0 : CollectionEditor.AddMenuItems(toolStripItemCollection, targetType, new EventHandler(toolStripItem_Click));
 		}
 
 		void toolStripItem_Click(object sender, EventArgs e)
