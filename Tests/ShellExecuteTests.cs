@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using DraleTix.ShellExecute;
 using Xunit;
 
@@ -10,6 +11,8 @@ public class ShellExecuteTests
         Assert.Equal("hello\n", ShellExecute.Command("/bin/echo", "hello", TimeSpan.FromSeconds(10)));
         Exception error = Assert.Throws<Exception>(() => ShellExecute.Command("/bin/sh", "-c \"echo out; echo broken >&2\"", TimeSpan.FromSeconds(10)));
         Assert.Equal("broken\n", error.Message);
+        error = Assert.Throws<Exception>(() => ShellExecute.Command("/bin/sh", "-c \"seq 30000 >&2; echo out\"", TimeSpan.FromSeconds(10)));
+        Assert.Equal(string.Join("\n", Enumerable.Range(1, 30000)) + "\n", error.Message);
     }
 
     [Fact]

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 
 namespace DraleTix.ShellExecute
 {
@@ -34,19 +35,22 @@ namespace DraleTix.ShellExecute
             StringBuilder standardOutput = new StringBuilder();
             StringBuilder standardError = new StringBuilder();
 
+            // The error stream is read alongside, so a process that fills it is not left waiting.
+            Task<string> errorText = process.StandardError.ReadToEndAsync();
             do
             {
                 standardOutput.Append(process.StandardOutput.ReadToEnd());
-                standardError.Append(process.StandardError.ReadToEnd());
             } while (!process.WaitForExit(100));
+            standardError.Append(errorText.Result);
+
+            timer.Dispose();
+            process.Dispose();
 
             // A kill makes WaitForExit return, so the timeout is reported before any error text.
             if (processControl.killed)
             {
                 throw new Exception("Process timed out");
             }
-
-            timer.Dispose();
 
             string errorString = standardError.ToString();
 
