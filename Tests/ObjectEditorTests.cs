@@ -119,7 +119,9 @@ public class ObjectEditorTests
             ((CheckBox)Row(editor, "Flag")).Checked = true;
             sort.SelectedIndex = 0;
             Assert.Equal("Bob 8 0.25 True FirstKind", sample.Name + " " + sample.Whole + " " + sample.Fraction + " " + sample.Flag + " " + sample.Sort);
-            Assert.Equal(5, changes);
+            Edit(Row(editor, "Whole"), () => UI.Mouse(Row(editor, "Whole"), new Point(5, 5), "click 1 key End type 000000000"));
+            Assert.Equal(int.MaxValue, sample.Whole);
+            Assert.Equal(6, changes);
         }
     }
 

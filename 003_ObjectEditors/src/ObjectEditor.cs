@@ -415,8 +415,8 @@ namespace ObjectEditors
 				{
 					int i = (int)data;
 					NumericUpDown numericUpDown = new NumericUpDown();
-					numericUpDown.Minimum = decimal.MinValue;
-					numericUpDown.Maximum = decimal.MaxValue;
+					numericUpDown.Minimum = new decimal(int.MinValue);
+					numericUpDown.Maximum = new decimal(int.MaxValue);
 					numericUpDown.Value = (decimal)i;
 					numericUpDown.Width = 55;
 					numericUpDown.DecimalPlaces = 0;
@@ -436,10 +436,10 @@ namespace ObjectEditors
 				{
 					uint i = (uint)data;
 					NumericUpDown numericUpDown = new NumericUpDown();
-					// Zero lower bound, so the box cannot produce a negative value that would fail
-					// the uint conversion.
+					// The type's own bounds, so the box cannot produce a value that would fail the
+					// uint conversion.
 					numericUpDown.Minimum = new decimal(uint.MinValue);
-					numericUpDown.Maximum = decimal.MaxValue;
+					numericUpDown.Maximum = new decimal(uint.MaxValue);
 					numericUpDown.Value = (decimal)i;
 					numericUpDown.Width = 55;
 					numericUpDown.DecimalPlaces = 0;
@@ -460,7 +460,7 @@ namespace ObjectEditors
 					long i = (long)data;
 					NumericUpDown numericUpDown = new NumericUpDown();
 					numericUpDown.Minimum = new decimal(long.MinValue);
-					numericUpDown.Maximum = decimal.MaxValue;
+					numericUpDown.Maximum = new decimal(long.MaxValue);
 					numericUpDown.Value = (decimal)i;
 					numericUpDown.Width = 55;
 					numericUpDown.DecimalPlaces = 0;
