@@ -26,13 +26,13 @@ namespace FormSaver
 
     void Transfer(List<ValueToSet> valuesToSet, ListView.ColumnHeaderCollection columnHeaderCollection, ColumnHeaderCollectionSettings originalSettings)
     {
-      List<string> ls = new List<string>();
+      List<string> usedNames = new List<string>();
       foreach (ColumnHeader columnHeader in columnHeaderCollection)
       {
         string name = columnHeader.Name;
-        while (ls.Contains(name))
+        while (usedNames.Contains(name))
           name += "*";
-        ls.Add(name);
+        usedNames.Add(name);
 
         if (valuesToSet == null)
           this.columnHeaderSettings.Add(name, new ColumnHeaderSettings(columnHeader, includeContent));

@@ -31,7 +31,7 @@ namespace FormSaver
     void Transfer(List<ValueToSet> valuesToSet, Control.ControlCollection controlCollection, ControlCollectionSettings originalSettings)
     {
       Assembly thisExe = Assembly.GetExecutingAssembly();
-      List<string> ls = new List<string>();
+      List<string> usedNames = new List<string>();
       foreach (Control control in controlCollection)
       {
         Type type = control.GetType();
@@ -41,17 +41,17 @@ namespace FormSaver
           if (t != null && t.IsClass)
           {
             string name = type.Name + "(" + baseType.Name + ")" + control.Name;
-            while (ls.Contains(name))
+            while (usedNames.Contains(name))
               name += "*";
-            ls.Add(name);
+            usedNames.Add(name);
 
             if (valuesToSet == null)
             {
-              object[] au = { control, includeContent };
+              object[] arguments = { control, includeContent };
               Settings cs = null;
               try
               {
-                cs = (Settings) Activator.CreateInstance(t, au);
+                cs = (Settings) Activator.CreateInstance(t, arguments);
               }
               catch (TargetInvocationException tie)
               {

@@ -27,14 +27,14 @@ namespace FormSaver
     public override void Apply(System.Collections.Generic.List<ValueToSet> valuesToSet, object obj, Settings originalSettings)
     {
       base.Apply(valuesToSet, obj, originalSettings);
-      System.Windows.Forms.Control c = (System.Windows.Forms.Control)obj;
-      ControlSettings o = (ControlSettings)originalSettings;
-      Transfer(false, c, (ControlSettings)originalSettings, new BinaryFormatter());
+      Control control = (Control)obj;
+      ControlSettings original = (ControlSettings)originalSettings;
+      Transfer(false, control, original, new BinaryFormatter());
       if (controlCollectionSettings != null)
-        if (o == null)
-          controlCollectionSettings.Apply(valuesToSet, c.Controls, null);
+        if (original == null)
+          controlCollectionSettings.Apply(valuesToSet, control.Controls, null);
         else
-          controlCollectionSettings.Apply(valuesToSet, c.Controls, o.controlCollectionSettings);
+          controlCollectionSettings.Apply(valuesToSet, control.Controls, original.controlCollectionSettings);
             
     }
 

@@ -27,14 +27,14 @@ namespace FormSaver
     public override void Apply(List<ValueToSet> valuesToSet, object obj, Settings originalSettings)
     {
       base.Apply(valuesToSet, obj, originalSettings);
-      ListView o = (ListView)obj;
-      ListViewSettings o2 = (ListViewSettings)originalSettings;
-      Transfer(false, o, (ListViewSettings)originalSettings, new BinaryFormatter());
+      ListView listView = (ListView)obj;
+      ListViewSettings original = (ListViewSettings)originalSettings;
+      Transfer(false, listView, original, new BinaryFormatter());
       if (columnHeaderCollectionSettings != null)
-        if (o2 == null)
-          columnHeaderCollectionSettings.Apply(valuesToSet, o.Columns, null);
+        if (original == null)
+          columnHeaderCollectionSettings.Apply(valuesToSet, listView.Columns, null);
         else
-          columnHeaderCollectionSettings.Apply(valuesToSet, o.Columns, o2.columnHeaderCollectionSettings);
+          columnHeaderCollectionSettings.Apply(valuesToSet, listView.Columns, original.columnHeaderCollectionSettings);
             
     }
 
