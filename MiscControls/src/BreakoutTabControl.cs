@@ -20,18 +20,18 @@ namespace MiscControls
     /// </summary>
     public class TabChangedEventArgs : System.EventArgs
     {
-        TabPage tabPagedChanged;
+        TabPage tabPageChanged;
         PageState newPageState;
 
         public System.Windows.Forms.TabPage TabPageChanged
         {
             get
             {
-                return tabPagedChanged;
+                return tabPageChanged;
             }
             set
             {
-                tabPagedChanged = value;
+                tabPageChanged = value;
             }
         }
 
@@ -155,8 +155,8 @@ namespace MiscControls
             // height is this control's height minus 22, and the control is 23 taller than the
             // client area, so its page area fills the window.
             form.ClientSize = new Size(
-                (int)(Size.Width),
-                (int)(Size.Height - tabHeaderArea)
+                Size.Width,
+                Size.Height - tabHeaderArea
                 );
 
             // Cut all that's outside the form

@@ -68,8 +68,7 @@ namespace MiscControls
             originalHeight = parentControl.ClientRectangle.Height;
 
             originalSizesAndPositions = new List<OriginalSizeAndPosition>();
-            Control.ControlCollection coll = parentControl.Controls;
-            RecordControlCollection(coll);
+            RecordControlCollection(parentControl.Controls);
         }
 
         void RecordControlCollection(Control.ControlCollection collection)
