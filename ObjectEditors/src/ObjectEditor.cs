@@ -140,12 +140,12 @@ namespace ObjectEditors
 				// both ReadOnly and whether a setter exists.
 				if (p.IsDefined(typeof(ObjectEditorVisibilityAttribute), true))
 				{
-					ObjectEditorVisibilityAttribute ideav = (ObjectEditorVisibilityAttribute)cd.memberInfo.GetCustomAttributes(typeof(ObjectEditorVisibilityAttribute), true)[0];
-					if (ideav.ObjectEditorVisibility == ObjectEditorVisibility.NotShown)
+					ObjectEditorVisibilityAttribute visibility = (ObjectEditorVisibilityAttribute)cd.memberInfo.GetCustomAttributes(typeof(ObjectEditorVisibilityAttribute), true)[0];
+					if (visibility.ObjectEditorVisibility == ObjectEditorVisibility.NotShown)
 					{
 						continue;
 					}
-					if (ideav.ObjectEditorVisibility == ObjectEditorVisibility.ReadOnly)
+					if (visibility.ObjectEditorVisibility == ObjectEditorVisibility.ReadOnly)
 					{
 						cd.readOnly = true;
 					}
@@ -160,18 +160,18 @@ namespace ObjectEditors
 				newControlsAndData.Add(cd);
 			}
 
-			foreach (FieldInfo _f in targetType.GetFields())
+			foreach (FieldInfo field in targetType.GetFields())
 			{
-				if (_f.IsStatic)
+				if (field.IsStatic)
 				{
 					continue;
 				}
 				ControlAndData cd = new ControlAndData();
-				cd.type = _f.FieldType;
-				cd.memberInfo = _f;
-				cd.name = CollectionEditor.NiceString(_f.Name);
+				cd.type = field.FieldType;
+				cd.memberInfo = field;
+				cd.name = CollectionEditor.NiceString(field.Name);
 				cd.readOnly = readOnly;
-				cd.data = GetValueArray(_f, targets);
+				cd.data = GetValueArray(field, targets);
 				newControlsAndData.Add(cd);
 			}
 
@@ -248,7 +248,7 @@ namespace ObjectEditors
 			// A null value is replaced by a fresh default instance when the type has a
 			// parameterless constructor, and by "" for strings, so a suitable editor can still be
 			// chosen; types without either fall to a plain text box parsed on Leave.
-			if (data == null && controlAndData.data == null)
+			if (data == null)
 			{
 				ConstructorInfo cI = controlAndData.type.GetConstructor(Type.EmptyTypes);
 				if (cI == null)
@@ -264,7 +264,7 @@ namespace ObjectEditors
 				}
 			}
 
-			FlowLayoutPanel g = new FlowLayoutPanel();
+			FlowLayoutPanel row = new FlowLayoutPanel();
 
 			Label label = new Label();
 			label.Text = controlAndData.name;
@@ -503,11 +503,7 @@ namespace ObjectEditors
 						string s = (string)data;
 						TextBox textBox = new TextBox();
 						textBox.Text = s;
-
-						if (controlAndData.name.ToLower().Contains("password"))
-						{
-							textBox.PasswordChar = '*';
-						}
+						textBox.PasswordChar = '*';
 
 						textBox.Leave += new EventHandler(textBox_Leave);
 						textBox.ReadOnly = controlAndData.readOnly;
@@ -550,15 +546,15 @@ namespace ObjectEditors
 				try
 				{
 					Font font = (Font)data;
-					Button buttonf = new Button();
-					buttonf.AutoSize = true;
-					buttonf.Text = font.Name + " " + font.SizeInPoints + "pt";
-					buttonf.Click += new EventHandler(fontButton_Click);
+					Button fontButton = new Button();
+					fontButton.AutoSize = true;
+					fontButton.Text = font.Name + " " + font.SizeInPoints + "pt";
+					fontButton.Click += new EventHandler(fontButton_Click);
 					if (controlAndData.readOnly)
 					{
-						buttonf.Enabled = false;
+						fontButton.Enabled = false;
 					}
-					control = buttonf;
+					control = fontButton;
 				}
 				catch { }
 			}
@@ -573,7 +569,7 @@ namespace ObjectEditors
 					button.BackColor = color;
 					// The channel sum ranges 0 to 765; below 384 the background counts as dark and
 					// gets white text, e.g. (100,100,100) sums to 300 and gets white.
-					if (color.R + color.G + color.B < (384))
+					if (color.R + color.G + color.B < 384)
 					{
 						button.ForeColor = Color.White;
 					}
@@ -621,33 +617,28 @@ namespace ObjectEditors
 				// control.
 				label.Size = new Size(label.PreferredWidth, Math.Max(label.Height, control.Height));
 
-				g.Controls.Add(label);
+				row.Controls.Add(label);
 				control.Tag = controlAndData.memberInfo;
-				g.Controls.Add(control);
+				row.Controls.Add(control);
 			}
 
-			g.AutoSize = true;
+			row.AutoSize = true;
 
-			this.Controls.Add(g);
+			this.Controls.Add(row);
 
+			string summary = null;
+			try
 			{
-				string summary = null;
-				{
-					try
-					{
-						// The member's XML documentation summary, with whitespace collapsed,
-						// becomes the tooltip; any failure to find it just leaves the row without
-						// one.
-						XmlElement doc = DocsByReflection.XMLFromMember(controlAndData.memberInfo);
-						summary = Regex.Replace(doc["summary"].InnerText, @"\s+", " ").Trim();
-					}
-					catch { }
+				// The member's XML documentation summary, with whitespace collapsed, becomes the
+				// tooltip; any failure to find it just leaves the row without one.
+				XmlElement doc = DocsByReflection.XMLFromMember(controlAndData.memberInfo);
+				summary = Regex.Replace(doc["summary"].InnerText, @"\s+", " ").Trim();
+			}
+			catch { }
 
-					if (summary != null)
-					{
-						RecursiveTooltipSet(g, summary);
-					}
-				}
+			if (summary != null)
+			{
+				RecursiveTooltipSet(row, summary);
 			}
 		}
 
@@ -955,8 +946,7 @@ namespace ObjectEditors
 				{
 					MemberInfo memberInfo = (MemberInfo)((Control)sender).Tag;
 					object newValue = ((TextBox)sender).Text;
-					Type[] types = null;
-					types = new Type[] { typeof(String) };
+					Type[] types = new Type[] { typeof(String) };
 					MethodInfo parseMethod = GetType(memberInfo).GetMethod("Parse", types);
 					if (parseMethod != null)
 					{
@@ -1043,8 +1033,8 @@ namespace ObjectEditors
 				// The value is read back because a setter may store something other than what was
 				// given; only an exact match updates cd.data, otherwise the next Populate sees the
 				// difference and redraws the real value.
-				object currentX = GetValue(memberInfo, target);
-				if (currentX == null ? value == null : currentX.Equals(value))
+				object stored = GetValue(memberInfo, target);
+				if (stored == null ? value == null : stored.Equals(value))
 				{
 					if (targetContentsChanged != null)
 					{
